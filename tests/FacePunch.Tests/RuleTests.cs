@@ -1,0 +1,239 @@
+using System;
+using FyberPlugin;
+using UnityEngine;
+using Xunit;
+
+// The rules that the jobs rest on.
+public class RuleTests : GameTest
+{
+    void CloseUnlockedSkins()
+    {
+        for (int i = 0; i < 10 && game.skinUnlockedScreen.activeSelf; i++)
+        {
+            Wait(.1f);
+            game.closeSkinUnlockedScreen();
+        }
+    }
+
+    [Fact]
+    public void SkinUnlocksAtStart_KillsAtLeast_SurviveTimeAndComboMoreThan()
+    {
+        PlayGame(0);
+        SaveManager.Instance.SetBestKill(5);
+        SaveManager.Instance.SetBestSurviveTime(120);
+        SaveManager.Instance.SetBestMaxCombo(6);
+        Launch();
+        Wait(.2f);
+        Assert.Equal("BRAWLER", game.unlockedSkinNameText.text);
+        CloseUnlockedSkins();
+
+        Assert.False(Skin("brawler").isLocked);
+        Assert.False(Skin("comboKing").isLocked);
+        Assert.True(Skin("survivor").isLocked);
+        Assert.True(Skin("champion").isLocked);
+    }
+
+    [Fact]
+    public void SkinUnlocksAtGameOver_ScoreMoreThan_KillsAtLeast()
+    {
+        Play();
+        game.player.AddScore(1500);
+        game.playerKillCount = 5;
+        Frame();
+        Die();
+        CloseUnlockedSkins();
+
+        Assert.False(Skin("brawler").isLocked);
+        Assert.True(Skin("champion").isLocked);
+
+        PlayGame(1510);
+        game.CloseGetPreviousLevelPopup();
+        Frame();
+        CloseUnlockedSkins();
+        Assert.False(Skin("champion").isLocked);
+    }
+
+    [Fact]
+    public void BestScoresOnlyWhenBeaten()
+    {
+        PlayGame(300);
+        PlayGame(100);
+
+        Assert.Equal(100, Saved.lastScore);
+        Assert.Equal(300, Saved.bestScore);
+        Assert.Equal("100", game.lastPlayerScoreText.text);
+        Assert.Equal("300", game.bestPlayerScoreText.text);
+    }
+
+    [Fact]
+    public void RatePopupOnceFromTheThirdSessionAfterALongGoodGame()
+    {
+        Play();
+        game.player.AddScore(400);
+        game.playerDieTime = 25;
+        Frame();
+        Die();
+        Assert.False(game.ratePopUp.activeSelf);
+
+        Launch();
+        Launch();
+        Play();
+        game.player.AddScore(400);
+        game.playerDieTime = 15;
+        Frame();
+        Die();
+        Assert.False(game.ratePopUp.activeSelf);
+
+        Play();
+        game.player.AddScore(400);
+        game.playerDieTime = 25;
+        Frame();
+        Die();
+        Assert.True(game.ratePopUp.activeSelf);
+        Assert.False(game.deadScene.activeSelf);
+
+        game.closeRatePopup();
+        Play();
+        game.player.AddScore(400);
+        game.playerDieTime = 25;
+        Frame();
+        Die();
+        Assert.False(game.ratePopUp.activeSelf);
+        Assert.True(game.rateButton.activeSelf);
+    }
+
+    [Fact]
+    public void ReviveOnlyFrom700PointsAfterAFirstGame_AndAnAdNotWatchedToItsEndGoesToResults()
+    {
+        PlayGame(800);
+        Assert.False(game.getPreviousLevelPopup.activeSelf);
+
+        PlayGame(699);
+        Assert.False(game.getPreviousLevelPopup.activeSelf);
+
+        PlayGame(700);
+        Assert.True(game.getPreviousLevelPopup.activeSelf);
+
+        Fyber.watchToEnd = false;
+        game.ShowIncentivizedAd();
+        Frame();
+        Assert.False(game.player.gameObject.activeSelf);
+        Assert.True(game.deadScene.activeSelf);
+    }
+
+    [Fact]
+    public void NoRevivePopupWithoutALoadedAd()
+    {
+        Fyber.fill = false;
+        Launch();
+        PlayGame(0);
+        PlayGame(800);
+
+        Assert.False(game.getPreviousLevelPopup.activeSelf);
+        Assert.True(game.deadScene.activeSelf);
+    }
+
+    [Fact]
+    public void InterstitialAfterGamesLongerThanItsMinimum_NotAgainWithinTheCooldown()
+    {
+        Play();
+        game.playerDieTime = AdManager.Instance.InterstitialMinPlayTime;
+        Die();
+        Assert.Equal(0, Saved.interstitialCount);
+
+        Play();
+        game.playerDieTime = AdManager.Instance.InterstitialMinPlayTime + 1;
+        Die();
+        Assert.Equal(1, Saved.interstitialCount);
+        Assert.True(game.deadScene.activeSelf);
+
+        Play();
+        game.playerDieTime = AdManager.Instance.InterstitialMinPlayTime + 1;
+        Die();
+        Assert.Equal(1, Saved.interstitialCount);
+
+        Wait(AdManager.Instance.interstitialCooldown);
+        Play();
+        game.playerDieTime = AdManager.Instance.InterstitialMinPlayTime + 1;
+        Die();
+        Assert.Equal(2, Saved.interstitialCount);
+    }
+
+    [Fact]
+    public void SkinAdPanel_NoVideoWithoutAnAd_TimerEndsAfter24Hours()
+    {
+        Fyber.fill = false;
+        Launch();
+        PlayGame(0);
+        game.getSkinsScene();
+        Skin("ninja").watchAd();
+        Assert.True(game.skinAdWaitingPanel.activeSelf);
+        Assert.False(game.skinAdCooldownText.gameObject.activeSelf);
+        Assert.Equal("There is no video :(\nCheck back soon!", game.skinAdWaitDescriptionText.text);
+        game.closeSkinAdPanel();
+
+        Fyber.fill = true;
+        AdManager.Instance.RequestRewardedAd();
+        PlayerPrefs.SetString("ninja" + "AdTime", DateTime.Now.AddDays(-1).AddSeconds(1).ToBinary().ToString());
+        Skin("ninja").watchAd();
+        Assert.True(game.skinAdWaitingPanel.activeSelf);
+        Assert.Equal("New video is coming in:", game.skinAdWaitDescriptionText.text);
+        Assert.StartsWith("00:00:0", game.skinAdCooldownText.text);
+
+        System.Threading.Thread.Sleep(1200);
+        Frame();
+        Assert.False(game.skinAdWaitingPanel.activeSelf);
+        Assert.True(game.skinAdReadyPanel.activeSelf);
+    }
+
+    [Fact]
+    public void LeaderboardShowsTopThreeAndThePlayersRank()
+    {
+        Play();
+        for (int i = 0; i < 25; i++)
+            game.cats[i].score = (i + 1) * 1000;
+        game.player.AddScore(15);
+        Frame();
+
+        Assert.Equal("1. " + game.cats[24].catName, NameRow(0));
+        Assert.Equal("2. " + game.cats[23].catName, NameRow(1));
+        Assert.Equal("3. " + game.cats[22].catName, NameRow(2));
+        Assert.Equal("25000", game.leaderBoard.GetChild(0).GetChild(1).GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("26. facepunch.io", NameRow(3));
+        Assert.True(game.leaderBoard.GetChild(3).GetChild(0).gameObject.activeSelf);
+        Assert.True(game.cats[24].firstRankCursor.activeSelf);
+
+        game.player.AddScore(100000);
+        Frame();
+        Assert.Equal("1. facepunch.io", NameRow(0));
+        Assert.True(game.leaderBoard.GetChild(0).GetChild(0).gameObject.activeSelf);
+        Assert.Equal("4. " + game.cats[22].catName, NameRow(3));
+        Assert.True(game.player.firstRankCursor.activeSelf);
+    }
+
+    string NameRow(int row)
+    {
+        return game.leaderBoard.GetChild(row).GetChild(2).GetChild(0).GetComponent<UnityEngine.UI.Text>().text;
+    }
+
+    [Fact]
+    public void StateIsSavedAndLoadedAgain()
+    {
+        PlayGame(250);
+        SaveManager.Instance.SetBestMaxCombo(4);
+        SaveManager.Instance.LikeFacebook();
+        Skin("ninja").unlockSkin();
+        Launch();
+
+        Assert.Equal(250, Saved.bestScore);
+        Assert.Equal(4, Saved.bestMaxCombo);
+        Assert.True(Saved.facebookLiked);
+        Assert.False(Saved.isFirstPlay);
+        Assert.False(Skin("ninja").isLocked);
+        Assert.False(Skin("defaultSkin").isLocked);
+        Assert.True(Skin("boxer").isLocked);
+        Assert.True(game.twitterLikeButton.activeSelf);
+        Assert.False(game.facebookLikeButton.activeSelf);
+        Assert.Equal("x4", game.bestMaxComboText.text);
+    }
+}
