@@ -21,7 +21,16 @@ public static class Program
         string line;
 
         while (!Engine.quit && (line = Console.ReadLine()) != null)
-            Run(line);
+        {
+            try
+            {
+                Run(line);
+            }
+            catch (SystemException)
+            {
+                Console.WriteLine("Not a command: " + line);
+            }
+        }
     }
 
     // One command, then one frame.
@@ -44,7 +53,7 @@ public static class Program
                 break;
 
             case "key":
-                Engine.PressKey(KeyCode.Escape);
+                Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
                 break;
 
             case "wait":

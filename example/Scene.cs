@@ -78,8 +78,8 @@ public static class Scene
         gameManager.catMovementSpeed = 8;
         gameManager.catMinHealth = 100;
         gameManager.catMaxHealth = 300;
-        gameManager.punchAttackTime = .4f;
-        gameManager.catTakeDamageSlot = 25;
+        gameManager.punchAttackTime = .5f;
+        gameManager.catTakeDamageSlot = 10;
         gameManager.initialComboTimer = 1;
         gameManager.pieceCountForSpeedUltimate = 10;
         gameManager.pieceCountForDashUltimate = 10;

@@ -28,11 +28,6 @@ namespace UnityEngine
         {
             return new Vector2(v.x, v.y);
         }
-
-        public override string ToString()
-        {
-            return "(" + x + ", " + y + ")";
-        }
     }
 
     public struct Vector3
@@ -95,11 +90,6 @@ namespace UnityEngine
         {
             return new Vector3(a.x / d, a.y / d, a.z / d);
         }
-
-        public override string ToString()
-        {
-            return "(" + x + ", " + y + ", " + z + ")";
-        }
     }
 
     public struct Quaternion
@@ -153,11 +143,6 @@ namespace UnityEngine
         public static float Sqrt(float f)
         {
             return (float)System.Math.Sqrt(f);
-        }
-
-        public static float Min(float a, float b)
-        {
-            return a < b ? a : b;
         }
 
         public static float Max(float a, float b)

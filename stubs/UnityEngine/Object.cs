@@ -140,10 +140,6 @@ namespace UnityEngine
             get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         // A GameObject made with typeof(RectTransform) among its components has a RectTransform for its transform.
         public GameObject(string name, params Type[] componentTypes)
         {

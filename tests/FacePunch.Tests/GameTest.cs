@@ -73,11 +73,13 @@ public abstract class GameTest : IDisposable
         Wait(1.2f);
     }
 
-    protected void PlayGame(int score)
+    // A game that ends at that score, after that many seconds more.
+    protected void PlayGame(int score, float seconds = 0)
     {
         Play();
         game.player.AddScore(score);
         Frame();
+        game.playerDieTime += seconds;
         Die();
     }
 

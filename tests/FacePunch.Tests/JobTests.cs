@@ -102,7 +102,7 @@ public class JobTests : GameTest
         float health = enemy.health;
         game.playerController.Attack();
         Assert.Equal(health - game.catTakeDamageSlot, enemy.health);
-        Wait(.5f);
+        Wait(.6f);
         enemy.transform.position = player.transform.position + new Vector3(1, 0, 0);
         enemy.health = 1;
         enemy.score = 50;

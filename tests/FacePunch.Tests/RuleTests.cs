@@ -68,36 +68,22 @@ public class RuleTests : GameTest
     [Fact]
     public void RatePopupOnceFromTheThirdSessionAfterALongGoodGame()
     {
-        Play();
-        game.player.AddScore(400);
-        game.playerDieTime = 25;
-        Frame();
-        Die();
+        PlayGame(400, 25);
         Assert.False(game.ratePopUp.activeSelf);
 
         Launch();
         Launch();
-        Play();
-        game.player.AddScore(400);
-        game.playerDieTime = 15;
-        Frame();
-        Die();
+        PlayGame(400, 15);
+        Assert.False(game.ratePopUp.activeSelf);
+        PlayGame(300, 25);
         Assert.False(game.ratePopUp.activeSelf);
 
-        Play();
-        game.player.AddScore(400);
-        game.playerDieTime = 25;
-        Frame();
-        Die();
+        PlayGame(400, 25);
         Assert.True(game.ratePopUp.activeSelf);
         Assert.False(game.deadScene.activeSelf);
 
         game.closeRatePopup();
-        Play();
-        game.player.AddScore(400);
-        game.playerDieTime = 25;
-        Frame();
-        Die();
+        PlayGame(400, 25);
         Assert.False(game.ratePopUp.activeSelf);
         Assert.True(game.rateButton.activeSelf);
     }
@@ -136,26 +122,19 @@ public class RuleTests : GameTest
     [Fact]
     public void InterstitialAfterGamesLongerThanItsMinimum_NotAgainWithinTheCooldown()
     {
-        Play();
-        game.playerDieTime = AdManager.Instance.InterstitialMinPlayTime;
-        Die();
+        float minimum = AdManager.Instance.InterstitialMinPlayTime;
+        PlayGame(0, minimum - .1f);
         Assert.Equal(0, Saved.interstitialCount);
 
-        Play();
-        game.playerDieTime = AdManager.Instance.InterstitialMinPlayTime + 1;
-        Die();
+        PlayGame(0, minimum);
         Assert.Equal(1, Saved.interstitialCount);
         Assert.True(game.deadScene.activeSelf);
 
-        Play();
-        game.playerDieTime = AdManager.Instance.InterstitialMinPlayTime + 1;
-        Die();
+        PlayGame(0, minimum);
         Assert.Equal(1, Saved.interstitialCount);
 
         Wait(AdManager.Instance.interstitialCooldown);
-        Play();
-        game.playerDieTime = AdManager.Instance.InterstitialMinPlayTime + 1;
-        Die();
+        PlayGame(0, minimum);
         Assert.Equal(2, Saved.interstitialCount);
     }
 
