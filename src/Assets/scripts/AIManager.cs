@@ -30,19 +30,23 @@ public class AIManager : MonoBehaviour
 
             foreach (Cat other in cats)
             {
-                if (other != cat && other.IsAlive() && Vector3.Distance(other.transform.position, position) < nearest)
+                float distance = Vector3.Distance(other.transform.position, position);
+
+                if (other != cat && other.IsAlive() && distance < nearest)
                 {
                     target = other.transform.position;
-                    nearest = Vector3.Distance(target, position);
+                    nearest = distance;
                 }
             }
 
             foreach (GameObject piece in pieces)
             {
-                if (piece.activeSelf && Vector3.Distance(piece.transform.position, position) < nearest)
+                float distance = Vector3.Distance(piece.transform.position, position);
+
+                if (piece.activeSelf && distance < nearest)
                 {
                     target = piece.transform.position;
-                    nearest = Vector3.Distance(target, position);
+                    nearest = distance;
                 }
             }
 
