@@ -15,7 +15,7 @@ namespace UnityEngine
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         static HashSet<KeyCode> keysPressed = new HashSet<KeyCode>();
-        static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static int step;
 
         public static bool loaded;
@@ -162,7 +162,7 @@ namespace UnityEngine
         static void Call(MonoBehaviour behaviour, string methodName)
         {
             Type type = behaviour.GetType();
-            string key = type.FullName + "." + methodName;
+            (Type, string) key = (type, methodName);
 
             if (!methods.TryGetValue(key, out MethodInfo method))
             {

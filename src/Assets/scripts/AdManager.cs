@@ -38,7 +38,7 @@ public class AdManager : MonoBehaviour
     void Start()
     {
         RequestRewardedAd();
-        Fyber.Request(AdFormat.INTERSTITIAL, interstitialPlacementId, ad => interstitialAd = ad);
+        RequestInterstitialAd();
     }
 
     public bool CanShowRewardedAd()
@@ -106,6 +106,11 @@ public class AdManager : MonoBehaviour
         Ad ad = interstitialAd;
         interstitialAd = null;
         nextInterstitialTime = Time.time + interstitialCooldown;
-        ad.Start(result => Fyber.Request(AdFormat.INTERSTITIAL, interstitialPlacementId, next => interstitialAd = next));
+        ad.Start(result => RequestInterstitialAd());
+    }
+
+    void RequestInterstitialAd()
+    {
+        Fyber.Request(AdFormat.INTERSTITIAL, interstitialPlacementId, ad => interstitialAd = ad);
     }
 }
