@@ -90,6 +90,15 @@ public static class Scene
         gameManager.pieceCountForSpinUltimate = 25;
         gameManager.pieceCountForInvisibleUltimate = 25;
         gameManager.pieceCountForBigPunchUltimate = 30;
+        gameManager.ultimateSpeedFactor = 2;
+        gameManager.ultimateSpeedTime = 3;
+        gameManager.ultimateArmorTime = 3;
+        gameManager.dashDistance = 8;
+        gameManager.rageDuration = 3;
+        gameManager.spinDuration = 3;
+        gameManager.ultimateRange = 3;
+        gameManager.invisibleAnimTime = 3;
+        gameManager.bigPunchScaleConstant = 3;
         gameManager.closeToastText = "Press back again to exit";
         gameManager.backButtonCooldown = 2;
         gameManager.colorList = new List<Color> { new Color(.9f, .2f, .2f), new Color(.2f, .7f, .2f), new Color(.2f, .4f, .9f), new Color(.9f, .8f, .1f) };

@@ -60,12 +60,14 @@ public class JobTests : GameTest
         {
             game.PlayWithRandomSkin();
             otherSkin = game.player.equippedSkin.skinName != "defaultSkin";
+            Assert.EndsWith("_Play_" + game.player.equippedSkin.header, Engine.log.FindLast(x => x.Contains("MainMenu_Play_")));
             Die();
         }
         Assert.True(otherSkin);
 
         game.ClickedPlayButton("MainMenu");
         Assert.Equal("defaultSkin", game.player.equippedSkin.skinName);
+        Assert.EndsWith("_Play_defaultSkin", Engine.log.FindLast(x => x.Contains("MainMenu_Play_")));
     }
 
     [Fact]

@@ -190,6 +190,78 @@ public class RuleTests : GameTest
         Assert.True(game.player.firstRankCursor.activeSelf);
     }
 
+    [Fact]
+    public void EachSkillDoesItsEffect()
+    {
+        Play();
+        Cat player = game.player;
+        Cat enemy = game.cats[0];
+
+        void Use(SkinController.SkillType skillType, float enemyDistance = 1)
+        {
+            enemy.transform.position = player.transform.position + new Vector3(enemyDistance, 0, 0);
+            enemy.health = 100;
+            player.equippedSkin = game.skinsList[(int)skillType];
+            player.ultimatePieceCount = 30;
+            game.playerController.UseUltimate();
+        }
+
+        player.health = 10;
+        Use(SkinController.SkillType.HEALTH);
+        Assert.Equal(player.maxHealth, player.health);
+
+        Use(SkinController.SkillType.DOUBLE_PUNCH);
+        Assert.Equal(80, enemy.health);
+        Use(SkinController.SkillType.MEGA_PUNCH);
+        Assert.Equal(100 - 10 * game.bigPunchScaleConstant, enemy.health);
+
+        game.joyStick.HorizintalAxis.Value = 1;
+        player.transform.position = new Vector3(0, 0, 0);
+        Use(SkinController.SkillType.DASH);
+        Assert.Equal(new Vector3(game.dashDistance, 0, 0), player.transform.position);
+        Assert.Equal(100, enemy.health);
+        player.transform.position = new Vector3(45, 0, 0);
+        Use(SkinController.SkillType.DASH, 4.5f);
+        Assert.Equal(50, player.transform.position.x);
+        Assert.Equal(90, enemy.health);
+
+        player.transform.position = new Vector3(0, 0, 0);
+        Use(SkinController.SkillType.SPEED);
+        Wait(1);
+        Assert.InRange(player.transform.position.x, 15, 17);
+        game.joyStick.HorizintalAxis.Value = 0;
+
+        Use(SkinController.SkillType.RAGE);
+        game.playerController.Attack();
+        game.playerController.Attack();
+        Assert.Equal(80, enemy.health);
+
+        player.transform.position = new Vector3(-49, -49, 0);
+        Use(SkinController.SkillType.INVISIBLE);
+        Assert.False(enemy.Hit(1));
+        Frame();
+        Assert.True(Vector3.Distance(enemy.transform.position, player.transform.position) > 1);
+
+        player.health = player.maxHealth;
+        Use(SkinController.SkillType.ARMOR);
+        player.TakeDamage(20, enemy);
+        Assert.Equal(player.maxHealth, player.health);
+        Wait(game.ultimateArmorTime + .1f);
+        player.TakeDamage(20, enemy);
+        Assert.True(player.health < player.maxHealth);
+
+        Cat farCat = game.cats[1];
+        farCat.transform.position = player.transform.position + new Vector3(0, game.ultimateRange + 6, 0);
+        float farHealth = farCat.health;
+        Use(SkinController.SkillType.SPIN);
+        enemy.transform.position = player.transform.position + new Vector3(game.ultimateRange - .5f, 0, 0);
+        Frame();
+        Assert.Equal(90, enemy.health);
+        Wait(game.punchAttackTime + .1f);
+        Assert.Equal(80, enemy.health);
+        Assert.Equal(farHealth, farCat.health);
+    }
+
     string NameRow(int row)
     {
         return game.leaderBoard.GetChild(row).GetChild(2).GetChild(0).GetComponent<UnityEngine.UI.Text>().text;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Moves every living cat but the player toward the nearest cat or piece, and punches a cat in reach.
+// Moves every living cat but the player toward the nearest cat (not an invisible one) or piece, and punches a cat in reach.
 public class AIManager : MonoBehaviour
 {
     public static AIManager Instance;
@@ -32,7 +32,7 @@ public class AIManager : MonoBehaviour
             {
                 float distance = Vector3.Distance(other.transform.position, position);
 
-                if (other != cat && other.IsAlive() && distance < nearest)
+                if (other != cat && other.IsAlive() && !other.IsUsing(SkinController.SkillType.INVISIBLE) && distance < nearest)
                 {
                     target = other.transform.position;
                     nearest = distance;

@@ -20,15 +20,26 @@ public class Cat : MonoBehaviour
 
     public bool isDead;
     public bool isReviving;
-    public bool playWithRandomSkin;
 
     public int ultimateClickCount;
+    public float ultimateTimer;
 
     public SkinController equippedSkin;
 
     float punchTimer;
+    SkinController gameSkin;
 
-    // A cat comes into the arena small, at no score; the player with its saved skin, or a random one for this game.
+    // Play with a random skin: picked at once, so that the start of the game names it.
+    public bool playWithRandomSkin
+    {
+        set
+        {
+            if (value)
+                equippedSkin = GameManager.Instance.skinsList[Random.Range(0, GameManager.Instance.skinsList.Count)];
+        }
+    }
+
+    // A cat comes into the arena small, at no score; the revived player with the skin of its game.
     void OnEnable()
     {
         GameManager gameManager = GameManager.Instance;
@@ -37,25 +48,42 @@ public class Cat : MonoBehaviour
         score = 0;
         level = 1;
         ultimatePieceCount = 0;
+        ultimateTimer = 0;
         bodySize = gameManager.minBodySize;
         maxHealth = gameManager.catMinHealth;
         health = maxHealth;
         transform.localScale = Vector3.one * bodySize;
 
-        if (this == gameManager.player && !isReviving)
-        {
-            if (playWithRandomSkin)
-                equippedSkin = gameManager.skinsList[Random.Range(0, gameManager.skinsList.Count)];
-            else
-                equippedSkin = gameManager.skinsList.Find(x => x.skinName == SaveManager.Instance.state.equippedSkinName);
+        if (this == gameManager.player && isReviving)
+            equippedSkin = gameSkin;
+    }
 
-            playWithRandomSkin = false;
+    // After the player's game, the saved skin is equipped again.
+    void OnDisable()
+    {
+        if (this == GameManager.Instance.player)
+        {
+            gameSkin = equippedSkin;
+            equippedSkin = GameManager.Instance.skinsList.Find(x => x.skinName == SaveManager.Instance.state.equippedSkinName);
         }
     }
 
+    // The whirlwind hits every cat within ultimateRange once every punchAttackTime.
     void Update()
     {
         punchTimer -= Time.deltaTime;
+        ultimateTimer -= Time.deltaTime;
+
+        if (IsUsing(SkinController.SkillType.SPIN) && punchTimer <= 0)
+        {
+            punchTimer = GameManager.Instance.punchAttackTime;
+
+            foreach (Cat cat in AIManager.Instance.cats)
+            {
+                if (cat != this && cat.IsAlive() && Vector3.Distance(cat.transform.position, transform.position) <= GameManager.Instance.ultimateRange)
+                    cat.TakeDamage(GameManager.Instance.catTakeDamageSlot, this);
+            }
+        }
     }
 
     public void SetName(string newName)
@@ -70,11 +98,24 @@ public class Cat : MonoBehaviour
         return !isDead && gameObject.activeInHierarchy;
     }
 
-    // Moves at catMovementSpeed, kept inside the map.
+    // Whether the ultimate of that skill is still going on.
+    public bool IsUsing(SkinController.SkillType skillType)
+    {
+        return ultimateTimer > 0 && equippedSkin != null && equippedSkin.skillType == skillType;
+    }
+
+    // Moves at catMovementSpeed, ultimateSpeedFactor times as fast in a sprint.
     public void Move(Vector3 direction)
     {
         GameManager gameManager = GameManager.Instance;
-        Vector3 position = transform.position + direction * gameManager.catMovementSpeed * Time.deltaTime;
+
+        MoveTo(transform.position + direction * gameManager.catMovementSpeed * (IsUsing(SkinController.SkillType.SPEED) ? gameManager.ultimateSpeedFactor : 1) * Time.deltaTime);
+    }
+
+    // Kept inside the map.
+    public void MoveTo(Vector3 position)
+    {
+        GameManager gameManager = GameManager.Instance;
 
         position.x = Mathf.Clamp(position.x, gameManager.min_x_position, gameManager.max_x_position);
         position.y = Mathf.Clamp(position.y, gameManager.min_y_position, gameManager.max_y_position);
@@ -109,12 +150,18 @@ public class Cat : MonoBehaviour
         maxHealth = newMaxHealth;
     }
 
-    // Punches the nearest cat in reach, once every punchAttackTime; tells whether it hit.
+    // Punches the nearest cat in reach, once every punchAttackTime, or at any time in a rage; tells whether it hit.
     public bool Punch()
     {
-        if (punchTimer > 0)
+        if (punchTimer > 0 && !IsUsing(SkinController.SkillType.RAGE))
             return false;
 
+        return Hit(1);
+    }
+
+    // A punch at once, of damageFactor times the damage; an invisible cat is not hit.
+    public bool Hit(float damageFactor)
+    {
         Cat target = null;
         float nearest = float.MaxValue;
 
@@ -122,7 +169,7 @@ public class Cat : MonoBehaviour
         {
             float distance = Vector3.Distance(cat.transform.position, transform.position);
 
-            if (cat != this && cat.IsAlive() && distance <= bodySize + cat.bodySize && distance < nearest)
+            if (cat != this && cat.IsAlive() && !cat.IsUsing(SkinController.SkillType.INVISIBLE) && distance <= bodySize + cat.bodySize && distance < nearest)
             {
                 target = cat;
                 nearest = distance;
@@ -133,13 +180,14 @@ public class Cat : MonoBehaviour
             return false;
 
         punchTimer = GameManager.Instance.punchAttackTime;
-        target.TakeDamage(GameManager.Instance.catTakeDamageSlot, this);
+        target.TakeDamage(GameManager.Instance.catTakeDamageSlot * damageFactor, this);
         return true;
     }
 
+    // Nothing is taken behind the energy shield.
     public void TakeDamage(float damage, Cat attacker)
     {
-        if (isDead)
+        if (isDead || IsUsing(SkinController.SkillType.ARMOR))
             return;
 
         health -= damage;

@@ -55,21 +55,25 @@ public class PlayerController : MonoBehaviour
         }
     }
 
-    // The ultimate button: spends the pieces that the skin's skill asks for.
+    // The ultimate button: spends the pieces that the skin's skill asks for, and the skill does its effect,
+    // at once or for its time.
     public void UseUltimate()
     {
         GameManager gameManager = GameManager.Instance;
         SkinController.SkillType skillType = cat.equippedSkin.skillType;
         int pieceCount;
+        float time = 0;
 
         switch (skillType)
         {
             case SkinController.SkillType.SPEED:
                 pieceCount = gameManager.pieceCountForSpeedUltimate;
+                time = gameManager.ultimateSpeedTime;
                 break;
 
             case SkinController.SkillType.ARMOR:
                 pieceCount = gameManager.pieceCountForArmorUltimate;
+                time = gameManager.ultimateArmorTime;
                 break;
 
             case SkinController.SkillType.DASH:
@@ -86,14 +90,17 @@ public class PlayerController : MonoBehaviour
 
             case SkinController.SkillType.RAGE:
                 pieceCount = gameManager.pieceCountForRageUltimate;
+                time = gameManager.rageDuration;
                 break;
 
             case SkinController.SkillType.SPIN:
                 pieceCount = gameManager.pieceCountForSpinUltimate;
+                time = gameManager.spinDuration;
                 break;
 
             case SkinController.SkillType.INVISIBLE:
                 pieceCount = gameManager.pieceCountForInvisibleUltimate;
+                time = gameManager.invisibleAnimTime;
                 break;
 
             default:
@@ -106,7 +113,27 @@ public class PlayerController : MonoBehaviour
 
         cat.ultimatePieceCount -= pieceCount;
         cat.ultimateClickCount++;
+        cat.ultimateTimer = time;
         gameManager.UltimateTextAnim(skillType);
+
+        if (skillType == SkinController.SkillType.DASH)
+        {
+            cat.MoveTo(transform.position + new Vector3(gameManager.joyStick.HorizintalAxis.Value, gameManager.joyStick.VerticalAxis.Value, 0).normalized * gameManager.dashDistance);
+            cat.Hit(1);
+        }
+        else if (skillType == SkinController.SkillType.DOUBLE_PUNCH)
+        {
+            // One punch that hits twice.
+            cat.Hit(2);
+        }
+        else if (skillType == SkinController.SkillType.MEGA_PUNCH)
+        {
+            cat.Hit(gameManager.bigPunchScaleConstant);
+        }
+        else if (skillType == SkinController.SkillType.HEALTH)
+        {
+            cat.health = cat.maxHealth;
+        }
     }
 
     // The revived player starts again at the score, size, health and level it had.
