@@ -16,7 +16,7 @@ public static class Program
         Scene.Build();
         Engine.Load();
         Engine.Frame(FrameTime);
-        Console.WriteLine("facepunch.io: click <object> <method> [argument], move <x> <y>, key escape, wait <seconds>, show, quit");
+        Console.WriteLine("facepunch.io: click <object> <method> [argument], type <object> <text>, move <x> <y>, key escape, wait <seconds>, show, quit");
 
         string line;
 
@@ -45,6 +45,10 @@ public static class Program
         {
             case "click":
                 Click(words);
+                break;
+
+            case "type":
+                TypeText(words[1], string.Join(" ", words.Skip(2)));
                 break;
 
             case "move":
@@ -81,6 +85,13 @@ public static class Program
     // an argument that names an object passes its component.
     static void Click(string[] words)
     {
+        // A name may hold spaces: the longest run of words after click that names a showing object.
+        int length = words.Length - 2;
+
+        while (length > 1 && GameObject.Find(string.Join(" ", words, 1, length)) == null)
+            length--;
+
+        words = words.Take(1).Append(string.Join(" ", words, 1, length)).Concat(words.Skip(1 + length)).ToArray();
         GameObject target = GameObject.Find(words[1]);
 
         if (target == null)
@@ -120,20 +131,59 @@ public static class Program
         Console.WriteLine(words[1] + " has no method " + words[2] + " with " + (words.Length - 3) + " argument(s)");
     }
 
-    // The names of GameManager's GameObjects that are active, then each active Text that is not empty.
+    // What typing into the named (showing) InputField does.
+    static void TypeText(string objectName, string text)
+    {
+        GameObject target = GameObject.Find(objectName);
+
+        if (target == null || target.GetComponent<InputField>() == null)
+            Console.WriteLine("No field named " + objectName + " is showing");
+        else
+            target.GetComponent<InputField>().text = text;
+    }
+
+    // The names of GameManager's GameObjects that are active and of the tutorial page that is showing, then each active Text
+    // that is not empty and each active InputField, then what the camera sees while the player is in the arena.
     static void Show()
     {
         GameManager gameManager = GameManager.Instance;
-        FieldInfo[] fields = typeof(GameManager).GetFields().Where(x => x.FieldType == typeof(GameObject) && ((GameObject)x.GetValue(gameManager)).activeInHierarchy).ToArray();
+        FieldInfo[] fields = typeof(GameManager).GetFields().Where(x => x.FieldType == typeof(GameObject) && ((GameObject)x.GetValue(gameManager)).activeInHierarchy
+            || x.FieldType == typeof(Tutorial) && ((Tutorial)x.GetValue(gameManager)).tutorialParentObject.activeInHierarchy).ToArray();
 
         Console.WriteLine("Showing: " + string.Join(", ", fields.Select(x => x.Name)));
 
         foreach (GameObject gameObject in Engine.objects)
         {
             Text text = gameObject.GetComponent<Text>();
+            InputField field = gameObject.GetComponent<InputField>();
 
             if (text != null && text.isActiveAndEnabled && text.text != string.Empty)
                 Console.WriteLine("  " + gameObject.name + ": " + text.text);
+            else if (field != null && field.isActiveAndEnabled)
+                Console.WriteLine("  " + gameObject.name + " (field): " + field.text);
         }
+
+        Cat player = gameManager.player;
+
+        if (!player.gameObject.activeSelf)
+            return;
+
+        Camera camera = gameManager.playerController.gameCamera;
+        float height = camera.orthographicSize;
+        float width = height * 16 / 9;
+        Vector3 playerPosition = player.transform.position;
+        Func<Vector3, bool> inView = x => Math.Abs(x.x - camera.transform.position.x) <= width && Math.Abs(x.y - camera.transform.position.y) <= height;
+        // One decimal; adding 0 turns a rounded -0 into 0.
+        Func<double, string> number = x => (Math.Round(x, 1) + 0).ToString("0.0", CultureInfo.InvariantCulture);
+        Func<Vector3, string> offset = x => "(" + number(x.x - playerPosition.x) + ", " + number(x.y - playerPosition.y) + ")";
+
+        Console.WriteLine("Arena, " + number(2 * width) + " wide and " + number(2 * height) + " high, around you at (" + number(playerPosition.x) + ", " + number(playerPosition.y)
+            + "): score " + player.score + ", health " + Math.Round(player.health) + "/" + Math.Round(player.maxHealth) + ", size " + number(player.bodySize));
+
+        foreach (Cat cat in gameManager.cats.Where(x => x != player && x.IsAlive() && inView(x.transform.position)))
+            Console.WriteLine("  " + cat.catName + " at " + offset(cat.transform.position) + ": score " + cat.score + ", health " + Math.Round(cat.health));
+
+        Console.WriteLine("  pieces at " + string.Join(" ", PoolManager.Instance.poolDictionary["Piece"].Where(x => x.activeSelf && inView(x.transform.position))
+            .Select(x => x.transform.position).OrderBy(x => Vector3.Distance(x, playerPosition)).Take(6).Select(offset)));
     }
 }

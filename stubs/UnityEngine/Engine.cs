@@ -86,7 +86,6 @@ namespace UnityEngine
             keysDown.Clear();
             log.Clear();
             errors.Clear();
-            Social.scores.Clear();
             loaded = false;
             quit = false;
             Time.time = 0;

@@ -95,15 +95,19 @@ namespace UnityEngine
         }
     }
 
-    // There is no Game Center or Google Play here: each board keeps its best score, and showing them writes them to the log.
+    // There is no Game Center or Google Play here: each board keeps its best score in Leaderboards.json in the working directory,
+    // from run to run as the service keeps it, and showing them writes them to the log.
     public static class Social
     {
-        internal static Dictionary<string, long> scores = new Dictionary<string, long>();
+        static string path = Path.Combine(Directory.GetCurrentDirectory(), "Leaderboards.json");
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
+            Dictionary<string, long> scores = Load();
+
             if (!scores.ContainsKey(board) || scores[board] < score)
                 scores[board] = score;
+            File.WriteAllText(path, JsonSerializer.Serialize(scores));
             callback(true);
         }
 
@@ -111,8 +115,13 @@ namespace UnityEngine
         {
             Debug.Log("Leaderboards:");
 
-            foreach (KeyValuePair<string, long> board in scores)
+            foreach (KeyValuePair<string, long> board in Load())
                 Debug.Log("  " + board.Key + ": " + board.Value);
+        }
+
+        static Dictionary<string, long> Load()
+        {
+            return File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, long>>(File.ReadAllText(path)) : new Dictionary<string, long>();
         }
     }
 

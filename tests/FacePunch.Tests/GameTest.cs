@@ -1,11 +1,12 @@
 using System;
+using System.IO;
 using FyberPlugin;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts on a new phone: nothing saved, the example's scene loaded, the engine's frames at 60 a second.
+// Each test starts on a new phone: nothing saved, empty leaderboards, the example's scene loaded, the engine's frames at 60 a second.
 public abstract class GameTest : IDisposable
 {
     protected GameManager game;
@@ -14,6 +15,7 @@ public abstract class GameTest : IDisposable
     {
         Engine.Reset();
         PlayerPrefs.DeleteAll();
+        File.Delete("Leaderboards.json");
         Fyber.fill = true;
         Fyber.watchToEnd = true;
         Launch();

@@ -152,6 +152,7 @@ public class JobTests : GameTest
         Assert.False(Saved.isFirstPlay);
         Assert.Equal("CHAMPION", game.unlockedSkinNameText.text);
 
+        Launch();
         game.getLeaderboard();
         Assert.True(Logged("facepunch_highscore: 1600"));
         Assert.True(Logged("facepunch_kills: 2"));
