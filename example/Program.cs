@@ -135,11 +135,12 @@ public static class Program
     static void TypeText(string objectName, string text)
     {
         GameObject target = GameObject.Find(objectName);
+        InputField field = target == null ? null : target.GetComponent<InputField>();
 
-        if (target == null || target.GetComponent<InputField>() == null)
+        if (field == null)
             Console.WriteLine("No field named " + objectName + " is showing");
         else
-            target.GetComponent<InputField>().text = text;
+            field.text = text;
     }
 
     // The names of GameManager's GameObjects that are active and of the tutorial page that is showing, then each active Text
