@@ -61,6 +61,8 @@ namespace UnityEngine
                 Engine.behaviours.Remove(component as MonoBehaviour);
                 component.destroyed = true;
             }
+            else if ((object)obj != null)
+                obj.destroyed = true;
         }
 
         // Copies the GameObject with its children and components; references inside the copy point at the copy.

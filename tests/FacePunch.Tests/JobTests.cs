@@ -206,6 +206,14 @@ public class JobTests : GameTest
         Assert.False(game.tempScreenshotParent.gameObject.activeSelf);
         Assert.True(game.takeScreenshotButtonComponent.enabled);
 
+        // Another screenshot frees the textures of the one before.
+        Texture firstRead = CaptureScreenshot.instance.ScreenshotTexture;
+        Texture firstWithLogo = game.screenshotTempImage.texture;
+        game.takeScreenshot();
+        Wait(2.5f);
+        Assert.True(firstRead == null && firstWithLogo == null);
+        Assert.True(game.screenshotTempImage.texture != null);
+
         Die();
         Assert.True(game.screenShotPopUp.activeSelf);
         Assert.False(game.deadScene.activeSelf);
@@ -220,6 +228,7 @@ public class JobTests : GameTest
         Wait(1);
         Assert.False(game.screenShotPopUp.activeSelf);
         Assert.True(game.deadScene.activeSelf);
+        Assert.True(game.screenshotImage.texture == null);
     }
 
     [Fact]

@@ -29,6 +29,7 @@ public class CaptureScreenshot : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
 
+        Destroy(ScreenshotTexture);
         ScreenshotTexture = new Texture2D(Screen.width, Screen.height);
         ScreenshotTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         ScreenshotTexture.Apply();
@@ -39,6 +40,7 @@ public class CaptureScreenshot : MonoBehaviour
     // The logo goes in the bottom right corner.
     public void CreateScreenshotwithLogo()
     {
+        Destroy(ScreenshotWithLogoTexture);
         ScreenshotWithLogoTexture = new Texture2D(ScreenshotTexture.width, ScreenshotTexture.height);
         ScreenshotWithLogoTexture.SetPixels(ScreenshotTexture.GetPixels());
 
@@ -58,6 +60,8 @@ public class CaptureScreenshot : MonoBehaviour
 
     public void ClearScreenshots()
     {
+        Destroy(ScreenshotTexture);
+        Destroy(ScreenshotWithLogoTexture);
         ScreenshotTexture = null;
         ScreenshotWithLogoTexture = null;
     }
