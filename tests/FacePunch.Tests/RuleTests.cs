@@ -250,6 +250,8 @@ public class RuleTests : GameTest
         player.TakeDamage(20, enemy);
         Assert.True(player.health < player.maxHealth);
 
+        // The other cats stand still, so that only the whirlwind punches.
+        AIManager.Instance.gameObject.SetActive(false);
         Cat farCat = game.cats[1];
         farCat.transform.position = player.transform.position + new Vector3(0, game.ultimateRange + 6, 0);
         float farHealth = farCat.health;
