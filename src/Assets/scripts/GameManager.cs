@@ -575,13 +575,13 @@ public class GameManager : MonoBehaviour {
 
     void Start()
     {
-        UnityEngine.TextAsset bindata = Resources.Load("nickNames") as UnityEngine.TextAsset;
+        UnityEngine.TextAsset nickNamesAsset = Resources.Load("nickNames") as UnityEngine.TextAsset;
 
-        String[] cats = bindata.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        String[] nickNames = nickNamesAsset.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
-        for (int i = 0; i < cats.Length; i++)
+        for (int i = 0; i < nickNames.Length; i++)
         {
-            pNames.Add(cats[i]);
+            pNames.Add(nickNames[i]);
         }
 
         SpawnCats();
