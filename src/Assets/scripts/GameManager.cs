@@ -1361,7 +1361,7 @@ public class GameManager : MonoBehaviour {
         screenshotTempImage.texture = CaptureScreenshot.instance.ScreenshotWithLogoTexture;
         tempScreenshotParent.gameObject.SetActive(true);
 
-        Sequence s = DOTween.Sequence().
+        DOTween.Sequence().
             SetDelay(.2f).
             Append(tempScreenshotParent.transform.DOScale(.2f, .2f)).
             Append(tempScreenshotParent.DOAnchorPos(new Vector2(canvas.sizeDelta.x * .40f, canvas.sizeDelta.y * .289f), .2f)).
@@ -1389,7 +1389,7 @@ public class GameManager : MonoBehaviour {
 
         screenShotPopUp.SetActive(true);
 
-        tempScale.y = (float)Screen.height / (float)Screen.width;
+        tempScale.y = (float)Screen.height / Screen.width;
         screenshotImage.transform.localScale = tempScale;
     }
 
